@@ -88,7 +88,7 @@ public class GiftCanvasController : MonoBehaviour
 
         // Pick a random ball based on ballsAmount.
         // Players can't unlock the default ball, so the minimum is always two.
-        pickedBall = UnityEngine.Random.Range(2, ballsAmount);
+        pickedBall = UnityEngine.Random.Range(2, ballsAmount + 1);
 
         // Get current ints.
         int[] ints = PlayerPrefsX.GetIntArray("ballsArray");
