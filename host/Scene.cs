@@ -240,7 +240,15 @@ public static class Scene
                 {
                     return $"{buttons.Count} active buttons named {words[1]}" + (buttons.Count > 1 ? ": add which one, 1 to " + buttons.Count : "");
                 }
-                buttons[index].onClick.Invoke();
+                try
+                {
+                    buttons[index].onClick.Invoke();
+                }
+                catch (Exception e)
+                {
+                    // As Unity's event system does.
+                    Debug.LogException(e);
+                }
                 Engine.Frame();
                 return null;
             case "pause":

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine.Purchasing;
 
 // A paid store, for tests alone: every purchase goes through and a restore brings back remove ads.
-class PaidStore : IStoreController, IExtensionProvider, IGooglePlayStoreExtensions
+class PaidStore : IStoreController, IExtensionProvider, IAppleExtensions, IGooglePlayStoreExtensions
 {
     readonly IStoreListener listener;
 
