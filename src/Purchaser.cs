@@ -27,7 +27,7 @@ public class Purchaser : MonoBehaviour, IStoreListener
             gameController = gameControllerObject.GetComponent<GameController>();
         }
 
-        var builder = ConfigurationBuilder.Instance(StandardPurchasingModule.Instance());
+        ConfigurationBuilder builder = ConfigurationBuilder.Instance(StandardPurchasingModule.Instance());
         builder.AddProduct(kProductIDRemoveAds, ProductType.NonConsumable);
         builder.AddProduct(kProductIDCoins200, ProductType.Consumable);
         builder.AddProduct(kProductIDCoins500, ProductType.Consumable);

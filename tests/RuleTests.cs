@@ -122,9 +122,7 @@ public class RuleTests : GameTest
     public void Purchaser_PaidStore_AddsCoinPacksAndRemovesAdsOnAPhone()
     {
         Start(RuntimePlatform.Android);
-        Purchaser purchaser = GameObject.FindWithTag("Purchaser").GetComponent<Purchaser>();
-        PaidStore store = new PaidStore(purchaser);
-        purchaser.OnInitialized(store, store);
+        PayingStore();
         Do("click getMoreCoinsButton");
         Assert.Equal("2,99 €", Text("get1000CoinsPriceText"));
         Do("click buy200Button", "click buy500Button", "click buy1000Button", "click closeShopButton");
@@ -143,11 +141,17 @@ public class RuleTests : GameTest
     public void Purchaser_PaidRestore_BringsBackRemoveAds()
     {
         Start(RuntimePlatform.IPhonePlayer);
-        Purchaser purchaser = GameObject.FindWithTag("Purchaser").GetComponent<Purchaser>();
-        PaidStore store = new PaidStore(purchaser);
-        purchaser.OnInitialized(store, store);
+        PayingStore();
         Do("click optionsButton", "click restorePurchasesButton");
         Assert.True(PlayerPrefsX.GetBool("adsRemoved", false));
         Assert.False(BannerView.Latest.Shown);
+    }
+
+    // The scene's Purchaser gets a store that takes the payment.
+    static void PayingStore()
+    {
+        Purchaser purchaser = GameObject.FindWithTag("Purchaser").GetComponent<Purchaser>();
+        PaidStore store = new PaidStore(purchaser);
+        purchaser.OnInitialized(store, store);
     }
 }
