@@ -69,8 +69,6 @@ namespace GoogleMobileAds.Api
 
         public bool Shown { get; private set; }
 
-        public AdRequest Request { get; private set; }
-
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
 
         public BannerView(string adUnitId, AdSize adSize, AdPosition position)
@@ -88,7 +86,6 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request)
         {
-            Request = request;
             Console.WriteLine("[ads] banner loads with extras " + request);
         }
     }

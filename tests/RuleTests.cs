@@ -76,11 +76,9 @@ public class RuleTests : GameTest
     {
         Start();
         PlayerPrefs.SetInt("npa", 1);
-        Restart();
-        Assert.Equal("{npa=1}", BannerView.Latest.Request.ToString());
+        Assert.Contains("[ads] banner loads with extras {npa=1}", Output(() => Restart()));
         PlayerPrefs.SetInt("npa", 2);
-        Restart();
-        Assert.Equal("{}", BannerView.Latest.Request.ToString());
+        Assert.Contains("[ads] banner loads with extras {}", Output(() => Restart()));
     }
 
     [Fact]

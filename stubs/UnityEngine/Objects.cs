@@ -71,7 +71,7 @@ namespace UnityEngine
             Dictionary<object, object> map = new Dictionary<object, object> { [source] = copy };
             foreach (Component component in source.components)
             {
-                map[component] = component is Transform ? copy.SetTransform((Transform)Activator.CreateInstance(component.GetType())) : copy.Attach(component.GetType());
+                map[component] = copy.Attach(component.GetType());
             }
             foreach (Component component in source.components)
             {

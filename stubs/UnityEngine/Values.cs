@@ -37,8 +37,6 @@ namespace UnityEngine
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
 
         public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
-
-        public override string ToString() => $"({x:0.##}, {y:0.##}, {z:0.##})";
     }
 
     // Holds its Euler angles: nothing here turns a rotation into a matrix.
@@ -68,8 +66,6 @@ namespace UnityEngine
         public static Color white => new Color(1, 1, 1, 1);
 
         public static Color gray => new Color(0.5f, 0.5f, 0.5f, 1);
-
-        public override string ToString() => $"RGBA({r:0.###}, {g:0.###}, {b:0.###}, {a:0.###})";
     }
 
     public struct Rect
