@@ -34,8 +34,6 @@ public static class Scene
 
     static Dictionary<string, GameObject> ui;
 
-    public static int ballsCount = 6;
-
     public static void Start(string dataFolder, RuntimePlatform platform, int seed)
     {
         UnityEngine.Random.InitState(seed);
@@ -94,6 +92,7 @@ public static class Scene
         // The scene's objects; the scripts that GameController.Start calls into start before it.
         Make("swipeManager", "Untagged", null, typeof(SwipeManager));
         GameObject music = Make("musicPlayer", "MusicPlayer", null, typeof(MusicPlayer), typeof(AudioHighPassFilter));
+        // The music plays on awake, silent until MusicPlayer sets its volume up.
         AudioSource musicSource = Sound(music, "music");
         musicSource.volume = 0;
         musicSource.playOnAwake = true;
@@ -120,7 +119,7 @@ public static class Scene
         gift.gift = UI("gift");
         BallsGrid grid = (BallsGrid)Add(UI("ballsGrid"), typeof(BallsGrid));
         grid.ballCell = ballCell;
-        grid.balls = Enumerable.Range(1, ballsCount).Select(i => new Ball { image = new Sprite { name = "ball" + i }, material = new Material { name = "ball" + i }, index = i }).ToArray();
+        grid.balls = Enumerable.Range(1, 6).Select(i => new Ball { image = new Sprite { name = "ball" + i }, material = new Material { name = "ball" + i }, index = i }).ToArray();
 
         GameObject controller = Make("gameController", "GameController", null, typeof(GameController));
         Sound(controller, "coin");
