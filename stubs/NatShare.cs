@@ -50,8 +50,9 @@ namespace NatShareU
 
         static bool Send(string message)
         {
-            File.WriteAllText(Path.Combine(Folder("shared"), "message.txt"), message);
-            Console.WriteLine($"[share] shared to {Folder("shared")}: {message}");
+            string folder = Folder("shared");
+            File.WriteAllText(Path.Combine(folder, "message.txt"), message);
+            Console.WriteLine($"[share] shared to {folder}: {message}");
             return true;
         }
 
