@@ -222,7 +222,7 @@ public static class Scene
                 Input.PressKey(Enum.Parse<KeyCode>(words[1]));
                 Engine.Frame();
                 return null;
-            case "swipe":
+            case "swipe" when words.Length > 1 && (words[1] == "left" || words[1] == "right"):
                 Vector3 center = new Vector3(Screen.width / 2, Screen.height / 2, 0);
                 Vector3 end = center + new Vector3(words[1] == "left" ? -Screen.width / 2 : Screen.width / 2, 0, 0);
                 Input.SetMouse(true, center);
@@ -277,6 +277,14 @@ public static class Scene
                 text.Append(name + ": " + (UI(name).GetComponent<Text>()?.text ?? UI(name).GetComponent<TextMeshProUGUI>().text) + "  ");
             }
         }
+        if (UI("shopView").activeInHierarchy)
+        {
+            text.Append("prices: " + string.Join(", ", new[] { "get200CoinsPriceText", "get500CoinsPriceText", "get1000CoinsPriceText" }.Select(n => UI(n).GetComponent<Text>().text)) + "  ");
+        }
+        if (UI("graphicsLevelButton").activeInHierarchy)
+        {
+            text.Append("graphics: " + UI("graphicsLevelButton").GetComponent<Image>().sprite?.name + "  ");
+        }
         text.AppendLine("lives: " + (1 + new[] { "boost1", "boost2", "boost3", "boost4" }.Count(b => UI(b).activeInHierarchy)));
         PlayerManager player = GameObject.FindWithTag("Player").GetComponent<PlayerManager>();
         Vector3 position = player.transform.position;
@@ -286,9 +294,9 @@ public static class Scene
         }
         text.AppendLine($"ball: {player.GetComponent<Renderer>().material.name}, lane {Lane(position.x)}, z {position.z:0.0}, speed {player.currentZVelocity:0.0}; banner {(BannerView.Latest?.Shown == true ? "shown" : "hidden")}");
         IEnumerable<string> ahead = shown
-            .Where(o => (o.tag == "Obstacle" || o.tag == "Boost" || o.GetComponent<CoinManager>() != null) && o.transform.position.z > position.z && o.transform.position.z < position.z + 40)
+            .Where(o => ((o.tag == "Obstacle" || o.tag == "Boost" || o.GetComponent<CoinManager>() != null) && o.transform.position.z < position.z + 40 || o.name == "highScorePlane") && o.transform.position.z > position.z)
             .OrderBy(o => o.transform.position.z)
-            .Select(o => $"{(o.GetComponent<CoinManager>() != null ? "coin" : o.transform.position.y > 5 ? "falling block" : o.tag.ToLower())} lane {Lane(o.transform.position.x)} z {o.transform.position.z:0}");
+            .Select(o => o.name == "highScorePlane" ? $"best score z {o.transform.position.z:0}" : $"{(o.GetComponent<CoinManager>() != null ? "coin" : o.transform.position.y > 5 ? "falling block" : o.tag.ToLower())} lane {Lane(o.transform.position.x)} z {o.transform.position.z:0}");
         text.Append("ahead: " + string.Join(", ", ahead.Take(10)));
         return text.ToString();
     }
