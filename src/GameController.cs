@@ -753,7 +753,7 @@ public class GameController : MonoBehaviour
         for (int i = 0; i < 3; i++)
         {
             GameObject initialGround = SetSpawnNewGround();
-            initialTerrains.Add(initialGround);
+            initialGrounds.Add(initialGround);
         }
     }
 

@@ -87,7 +87,7 @@ public class GroundManager : MonoBehaviour
 
         if (shouldSpawnCoin == 0)
         {
-            int randomXValueIndex = Random.Range(0, 5);
+            int randomXValueIndex = Random.Range(0, 7);
             float xValue = possibleXCoinValues[randomXValueIndex];
             float yValue = 0.538f;
             float zValue = this.transform.position.z + Random.Range(-9.5f, 9.5f);

@@ -89,7 +89,7 @@ public class MusicPlayer : MonoBehaviour
                     audioHighPassFilter.highpassResonanceQ -= 20 * Time.deltaTime;
                 }
 
-                if (audioSource.volume >= 0.2f && audioHighPassFilter.cutoffFrequency <= 0 && audioHighPassFilter.highpassResonanceQ <= 1)
+                if (audioSource.volume >= 0.7f && audioHighPassFilter.cutoffFrequency <= 0 && audioHighPassFilter.highpassResonanceQ <= 1)
                 {
                     shouldUnfadeMusic = false;
                 }

@@ -41,6 +41,8 @@ public class PlayerManager : MonoBehaviour
 
     private bool transformXLocked;
 
+    private int laneMoves;
+
     private bool shouldFadeBoost;
 
     private bool shouldUnfadeBoost;
@@ -194,10 +196,12 @@ public class PlayerManager : MonoBehaviour
         float t = 0.0f;
         float start = this.transform.position.x;
         float startZ = this.transform.position.z;
+        int move = ++laneMoves;
 
         transformXLocked = true;
 
-        while (t < dur)
+        // A newer lane change takes the ball over from this one.
+        while (t < dur && move == laneMoves)
         {
             Vector3 pos = this.transform.position;
             pos.x = Mathf.Lerp(start, start + (target - start), t / dur);
@@ -208,7 +212,10 @@ public class PlayerManager : MonoBehaviour
             t += Time.deltaTime;
         }
 
-        transformXLocked = false;
+        if (move == laneMoves)
+        {
+            transformXLocked = false;
+        }
     }
 
     void CheckIfShouldFadeBoost()

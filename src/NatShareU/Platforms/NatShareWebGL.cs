@@ -7,6 +7,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using UnityEngine;
 
@@ -36,16 +37,15 @@ namespace NatShareU.Platforms
 
 		void INatShare.GetThumbnail( string videoPath, Action<Texture2D> callback, float time )
 		{
-			// The coroutine reads the pixel pointer at byte offset 0, the width at 4 and the
-			// height at 8 of this buffer, and it waits while slot zero is IntPtr.Zero.
+			// The coroutine reads the pixel pointer from slot zero, the width from slot one and the
+			// height from slot two of this buffer, and it waits while slot zero is IntPtr.Zero.
 			IntPtr[] thumbnailBuffer = new IntPtr[3];
-			int temp = 0;
 
 			// Pinned so its address stays fixed while the coroutine polls it; the handle is freed
 			// only after the pixels are copied.
 			GCHandle thumbnailHandle = GCHandle.Alloc( thumbnailBuffer, GCHandleType.Pinned );
-			// temp fills both remaining ref arguments; it is never read afterwards.
-			NatShareBridge.GetThumbnail( videoPath, time, ref thumbnailBuffer[0], ref temp, ref temp );
+			// The bridge writes the width and the height into slots one and two.
+			NatShareBridge.GetThumbnail( videoPath, time, ref thumbnailBuffer[0], ref Unsafe.As<IntPtr, int>( ref thumbnailBuffer[1] ), ref Unsafe.As<IntPtr, int>( ref thumbnailBuffer[2] ) );
 
 			ThumbnailDelegate callbackObject = new GameObject( "NatShareWebGL Delegate" ).AddComponent<ThumbnailDelegate>();
 			callbackObject.StartCoroutine( GetThumbnail( thumbnailHandle, callback, callbackObject ) );
@@ -54,11 +54,11 @@ namespace NatShareU.Platforms
 		private IEnumerator GetThumbnail( GCHandle thumbnailHandle, Action<Texture2D> callback, ThumbnailDelegate callbackObject )
 		{
 			yield return new WaitUntil( () => { return Marshal.ReadIntPtr( thumbnailHandle.AddrOfPinnedObject() ) != IntPtr.Zero; } );
-			UnityEngine.Object.Destroy( callbackObject );
+			UnityEngine.Object.Destroy( callbackObject.gameObject );
 
 			IntPtr pixelBuffer = Marshal.ReadIntPtr( thumbnailHandle.AddrOfPinnedObject() );
-			int width = Marshal.ReadInt32( new IntPtr( thumbnailHandle.AddrOfPinnedObject().ToInt32() + 4 ) );
-			int height = Marshal.ReadInt32( new IntPtr( thumbnailHandle.AddrOfPinnedObject().ToInt32() + 8 ) );
+			int width = Marshal.ReadInt32( thumbnailHandle.AddrOfPinnedObject(), IntPtr.Size );
+			int height = Marshal.ReadInt32( thumbnailHandle.AddrOfPinnedObject(), 2 * IntPtr.Size );
 
 			Texture2D thumbnail = new Texture2D( width, height, TextureFormat.RGBA32, false );
 			// Four bytes per RGBA32 pixel, so 320 by 240 copies 307200 bytes.
