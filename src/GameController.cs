@@ -646,16 +646,16 @@ public class GameController : MonoBehaviour
 
         // Create a popup.
         MNPopup p = new MNPopup("Personalized Ads", "Do you want to see personalized ads?");
-        p.AddAction("No", new MNPopup.MNPopupAction(() =>
+        p.AddAction("No", () =>
         {
             // Don't want personalized ads.
             PlayerPrefs.SetInt("npa", 1);
-        }));
-        p.AddAction("Yes", new MNPopup.MNPopupAction(() =>
+        });
+        p.AddAction("Yes", () =>
         {
             // Want personalized ads.
             PlayerPrefs.SetInt("npa", 2);
-        }));
+        });
         p.Show();
     }
 
@@ -665,8 +665,7 @@ public class GameController : MonoBehaviour
         if (!PlayerPrefs.HasKey("ballsArray"))
         {
             List<int> ballsArray = new List<int>() { 1 };
-            int[] se4 = ballsArray.ToArray();
-            PlayerPrefsX.SetIntArray("ballsArray", se4);
+            PlayerPrefsX.SetIntArray("ballsArray", ballsArray.ToArray());
         }
     }
 
