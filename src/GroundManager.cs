@@ -75,7 +75,7 @@ public class GroundManager : MonoBehaviour
             float zValue = this.transform.position.z + possibleZBoostValues[randomZValueIndex];
             Vector3 boostSpawnPos = new Vector3(xValue, yValue, zValue);
 
-            boostObject = Instantiate(boost, boostSpawnPos, Quaternion.identity) as GameObject;
+            boostObject = Instantiate(boost, boostSpawnPos, Quaternion.identity);
             Renderer boostModelRenderer = boostObject.GetComponent<Renderer>();
             boostModelRenderer.material = currentBoostMaterial;
         }
@@ -93,7 +93,7 @@ public class GroundManager : MonoBehaviour
             float zValue = this.transform.position.z + Random.Range(-9.5f, 9.5f);
             Vector3 coinSpawnPos = new Vector3(xValue, yValue, zValue);
 
-            coinObject = Instantiate(coin, coinSpawnPos, Quaternion.Euler(new Vector3(90, 0, 0))) as GameObject;
+            coinObject = Instantiate(coin, coinSpawnPos, Quaternion.Euler(new Vector3(90, 0, 0)));
         }
     }
 }
