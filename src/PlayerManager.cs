@@ -145,7 +145,7 @@ public class PlayerManager : MonoBehaviour
                 if (lane > 0)
                 {
                     lane--;
-                    StartCoroutine(DoWork(possiblePlayerXValues[lane], 0.2f));
+                    StartCoroutine(MoveToLane(possiblePlayerXValues[lane], 0.2f));
                 }
             }
 
@@ -154,7 +154,7 @@ public class PlayerManager : MonoBehaviour
                 if (lane < 6)
                 {
                     lane++;
-                    StartCoroutine(DoWork(possiblePlayerXValues[lane], 0.2f));
+                    StartCoroutine(MoveToLane(possiblePlayerXValues[lane], 0.2f));
                 }
             }
 
@@ -177,7 +177,7 @@ public class PlayerManager : MonoBehaviour
             if (lane > 0)
             {
                 lane--;
-                StartCoroutine(DoWork(possiblePlayerXValues[lane], 0.2f));
+                StartCoroutine(MoveToLane(possiblePlayerXValues[lane], 0.2f));
             }
         }
 
@@ -186,12 +186,12 @@ public class PlayerManager : MonoBehaviour
             if (lane < 6)
             {
                 lane++;
-                StartCoroutine(DoWork(possiblePlayerXValues[lane], 0.2f));
+                StartCoroutine(MoveToLane(possiblePlayerXValues[lane], 0.2f));
             }
         }
     }
 
-    IEnumerator DoWork(float target, float dur)
+    IEnumerator MoveToLane(float target, float dur)
     {
         float t = 0.0f;
         float start = this.transform.position.x;
