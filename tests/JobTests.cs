@@ -8,7 +8,7 @@ using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.UI;
 using Xunit;
 
-// One test a job of shared/JOBS.md, played through the host's scene.
+// One test a job of the game, played through the host's scene.
 public class JobTests : GameTest
 {
     static string Best => Get<TextMeshProUGUI>("bestScoreText").text;
