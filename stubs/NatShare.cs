@@ -38,19 +38,20 @@ namespace NatShareU
 
         public static bool Share(byte[] pngData, int dataSize, string message)
         {
-            File.WriteAllBytes(Path.Combine(Folder("shared"), "image.png"), pngData[..dataSize]);
-            return Send(message);
+            string folder = Folder("shared");
+            File.WriteAllBytes(Path.Combine(folder, "image.png"), pngData[..dataSize]);
+            return Send(folder, message);
         }
 
         public static bool Share(string path, string message)
         {
-            File.Copy(path, Path.Combine(Folder("shared"), Path.GetFileName(path)), true);
-            return Send(message);
+            string folder = Folder("shared");
+            File.Copy(path, Path.Combine(folder, Path.GetFileName(path)), true);
+            return Send(folder, message);
         }
 
-        static bool Send(string message)
+        static bool Send(string folder, string message)
         {
-            string folder = Folder("shared");
             File.WriteAllText(Path.Combine(folder, "message.txt"), message);
             Console.WriteLine($"[share] shared to {folder}: {message}");
             return true;
