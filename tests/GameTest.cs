@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using TMPro;
 using UnityEngine;
 using Xunit;
 
@@ -58,6 +59,8 @@ public abstract class GameTest : IDisposable
     protected static string Text(string name) => Scene.UI(name).GetComponent<UnityEngine.UI.Text>().text;
 
     protected static T Get<T>(string name) => Scene.UI(name).GetComponent<T>();
+
+    protected static string Best => Get<TextMeshProUGUI>("bestScoreText").text;
 
     protected static void Play() => Do("wait 0.6", "click tapToPlayButton");
 

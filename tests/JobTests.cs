@@ -2,7 +2,6 @@ using System.IO;
 using System.Linq;
 using Cinemachine;
 using GoogleMobileAds.Api;
-using TMPro;
 using UnityEngine;
 using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.UI;
@@ -11,8 +10,6 @@ using Xunit;
 // One test a job of the game, played through the host's scene.
 public class JobTests : GameTest
 {
-    static string Best => Get<TextMeshProUGUI>("bestScoreText").text;
-
     static AudioSource Music => GameObject.FindWithTag("MusicPlayer").GetComponent<AudioSource>();
 
     [Fact]

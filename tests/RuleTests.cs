@@ -1,6 +1,5 @@
 using System.Linq;
 using GoogleMobileAds.Api;
-using TMPro;
 using UnityEngine;
 using Xunit;
 
@@ -33,7 +32,7 @@ public class RuleTests : GameTest
         PlayerPrefs.SetInt("coins", 99);
         Restart();
         GameOver();
-        Assert.Equal("<sprite index=0 tint=#535353FF> 1000", Get<TextMeshProUGUI>("bestScoreText").text);
+        Assert.Equal("<sprite index=0 tint=#535353FF> 1000", Best);
         Assert.Equal(1000, PlayerPrefs.GetInt("score"));
         Assert.False(Shown("giftButton"));
     }
